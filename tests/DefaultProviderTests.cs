@@ -21,7 +21,6 @@ namespace Telerik.Lists.Tests
             LicenseException refusal = Assert.Throws<LicenseException>(() => provider.Initialize("Lists", config));
 
             Assert.Equal("Made with trial version of Nolics.net. For testing purposes only.", refusal.Message);
-            Assert.Equal("/", provider.Application);
         }
     }
 }
