@@ -2,7 +2,6 @@
 // which would outgrow this project: the types and members that src/ calls, with plain bodies. It
 // persists nothing; there is no database layer. The trial check of ContructClass is in force.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 
