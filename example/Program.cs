@@ -29,6 +29,7 @@ namespace Telerik.Lists.Example
 
             // The host's set-up: the application's folder, a request on it and the signed-in user.
             string root = Path.GetFullPath(args.Length > 3 ? args[3] : AppDomain.CurrentDomain.BaseDirectory);
+            Directory.CreateDirectory(root);
             AppDomain.CurrentDomain.SetData(".appPath", root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", TextWriter.Null));

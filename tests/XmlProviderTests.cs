@@ -222,16 +222,24 @@ namespace Telerik.Lists.Tests
         }
 
         [Fact]
-        public void DeletedItemIsGone()
+        public void DeletedItemIsGoneAndTheOrdinalsAfterItCloseUp()
         {
             XmlProvider provider = Start();
             INamedList list = SavedList(provider, "News");
-            Guid[] ids = Ids(SavedItems(provider, list, 2));
+            Guid[] ids = Ids(SavedItems(provider, list, 3));
+            Guid a = ids[0], b = ids[1], c = ids[2];
 
-            provider.DeleteListItem(ids[0]);
+            provider.DeleteListItem(b);
 
-            Assert.Null(provider.GetListItem(ids[0]));
-            Assert.Equal(new[] { ids[1] }, Ids(Start().GetListItems(list.ID)));
+            Assert.Null(provider.GetListItem(b));
+            IList left = Start().GetListItems(list.ID);
+            Assert.Equal(new[] { a, c }, Ids(left));
+            Assert.Equal(new[] { 0, 1 }, new[] { ((IListItem)left[0]).Ordinal, ((IListItem)left[1]).Ordinal });
+
+            provider.MoveItemUp(c);
+            IListItem d = SavedItems(provider, list, 1)[0];
+            Assert.Equal(2, d.Ordinal);
+            Assert.Equal(new[] { c, a, d.ID }, Ids(Start().GetListItems(list.ID)));
         }
 
         [Fact]

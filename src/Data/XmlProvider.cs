@@ -293,6 +293,10 @@ namespace Telerik.Lists.Data
 		{
 			if(item == null)
 				throw new ArgumentNullException("item");
+			// Closes the gap as ListItem.DeleteObject does, so that ordinals stay 0 to Count-1.
+			foreach (IListItem sibling in item.Parent.Items)
+				if (sibling.Ordinal > item.Ordinal)
+					sibling.Ordinal -= 1;
 			dataSet.ListItems.Rows.Find(new object[] { item.ID }).Delete();
 			dataSet.WriteXml(dataFile, XmlWriteMode.WriteSchema);
 		}
