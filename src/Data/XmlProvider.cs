@@ -97,13 +97,11 @@ namespace Telerik.Lists.Data
             newlist.Owner = SecurityManager.GetCurrentUserName();
             return newlist;
         }
-		/// <function>CreateList</function>
         public override INamedList CreateList()
         {
             return CreateList(string.Empty);
         }
 
-		/// <function>SaveList</function>
 		public override void SaveList(INamedList list)
 		{
 			if( list == null)
@@ -124,7 +122,6 @@ namespace Telerik.Lists.Data
 			dataSet.WriteXml(dataFile, XmlWriteMode.WriteSchema);
 		}
 
-		/// <function>DeleteList</function>
 		public override void DeleteList(INamedList list)
 		{
 			if(list == null)
@@ -154,7 +151,6 @@ namespace Telerik.Lists.Data
             DeleteList(NL);
         }
 
-		/// <function>GetList</function>
         public override INamedList GetList(Guid id)
         {
             if (id == Guid.Empty)
@@ -168,7 +164,6 @@ namespace Telerik.Lists.Data
                 return null;
         }
 
-		/// <function>GetLists</function>
         public override System.Collections.IList GetLists(int from, int max, ref int total, string sortExp)
         {
             total = dataSet.NamedList.Count;
@@ -197,7 +192,6 @@ namespace Telerik.Lists.Data
             return results;
         }
 		
-        /// <function>GetLists</function>
         public override System.Collections.IList GetLists()
         {
             int total = 0;
@@ -213,7 +207,6 @@ namespace Telerik.Lists.Data
             return GetLists(from, max, ref total, null);
         }
 		
-		/// <function>GetListsByIds</function>
         public override IList GetListsByIds(params Guid[] ids)
 		{
 			List<INamedList> results = new List<INamedList> ();
@@ -245,7 +238,6 @@ namespace Telerik.Lists.Data
 		}
 
 
-		/// <function>CreateListItem</function>
 		public override IListItem CreateListItem(INamedList parent)
 		{
 			if(parent == null)
@@ -268,7 +260,6 @@ namespace Telerik.Lists.Data
 
 
 
-		/// <function>SaveListItem</function>
 		public override void SaveListItem (IListItem item)
 		{
 			if(item == null)
@@ -288,7 +279,6 @@ namespace Telerik.Lists.Data
 			dataSet.WriteXml(dataFile, XmlWriteMode.WriteSchema);
 		}
 
-		/// <function>DeleteListItem</function>
 		public override void DeleteListItem(IListItem item)
 		{
 			if(item == null)
@@ -342,7 +332,6 @@ namespace Telerik.Lists.Data
             }
         }
 
-        /// <function>GetListItem</function>
         public override IListItem GetListItem(Guid id)
         {
             if (id == Guid.Empty)
@@ -351,7 +340,6 @@ namespace Telerik.Lists.Data
             return (IListItem)dataSet.ListItems.Rows.Find(new object[] { id });
         }
 
-        /// <function>GetListItems</function>
         public override IList GetListItems(Guid parentId)
         {
             if (parentId == Guid.Empty)
