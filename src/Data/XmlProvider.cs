@@ -167,10 +167,10 @@ namespace Telerik.Lists.Data
         public override System.Collections.IList GetLists(int from, int max, ref int total, string sortExp)
         {
             total = dataSet.NamedList.Count;
-            DsLists.NamedListRow[] topFive;
+            DsLists.NamedListRow[] sortedLists;
             // An empty filter selects every row. A null or empty sortExp leaves the table's
             // default order.
-            topFive = (DsLists.NamedListRow[])dataSet.NamedList.Select("", sortExp);
+            sortedLists = (DsLists.NamedListRow[])dataSet.NamedList.Select("", sortExp);
             List<DsLists.NamedListRow> results = new List<DsLists.NamedListRow>();
             // max and from both 0 means every list. max 0 with a positive from means everything
             // from that index on. For example, from=10 and max=5 gives indices 10 to 14, capped at
@@ -181,12 +181,12 @@ namespace Telerik.Lists.Data
                     max = dataSet.NamedList.Count;
 
                 for (int i = from; i < from + max && i < dataSet.NamedList.Count; i++)
-                    results.Add(topFive[i]);
+                    results.Add(sortedLists[i]);
             }
             else
             {
                 for (int i = 0; i < dataSet.NamedList.Count; i++)
-                    results.Add(topFive[i]);
+                    results.Add(sortedLists[i]);
             }
 
             return results;
@@ -270,7 +270,7 @@ namespace Telerik.Lists.Data
 			if(itemDataRow == null)
 				throw new NotSupportedException(string.Format(Messages.NotSupportedType, item.GetType().Name));
 			//new item in save, add to dataset
-			if(!dataSet.ListItems.Rows.Contains(new object[]{(itemDataRow).ID}))
+			if(!dataSet.ListItems.Rows.Contains(new object[]{itemDataRow.ID}))
 			{
 				dataSet.ListItems.Rows.Add(itemDataRow);
 			}
