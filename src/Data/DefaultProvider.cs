@@ -160,7 +160,7 @@ namespace Telerik.Lists.Data
 
         public override INamedList GetList(Guid id)
         {
-            if ((id == Guid.Empty) || (id == null))
+            if (id == Guid.Empty)
                 return null;
 
             NamedList nl = new NamedList();
@@ -379,7 +379,7 @@ namespace Telerik.Lists.Data
         }
         public override IListItem GetListItem(Guid id)
         {
-            if ((id == Guid.Empty) || (id == null))
+            if (id == Guid.Empty)
                 return null;
 
             ListItem li = new ListItem();
@@ -399,7 +399,7 @@ namespace Telerik.Lists.Data
         public override IList GetListItems(Guid parentId)
         {
             // An empty parent id returns null rather than an empty collection.
-            if ((parentId == Guid.Empty) || (parentId == null))
+            if (parentId == Guid.Empty)
                 return null;
 
             ListItems result = new ListItems();
